@@ -1,0 +1,50 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using Havok.Vdb;
+
+namespace Havok.Vdb
+{
+	internal partial class MemoryNode : IMemoryNode, IDisposable
+	{
+		protected StatsHandler m_handler;
+
+		protected unsafe hkMemorySystem.MemoryStatistics.Entry* m_node;
+
+		private void FinalizeNative()
+		{
+			this.dispose();
+		}
+
+		private unsafe void dispose()
+		{
+			Module1.btz(Module1.bsv());
+			hkMemorySystem.MemoryStatistics.Entry* entry = this.m_node;
+			if (entry != null)
+			{
+				Module1.blw(entry, 1u);
+			}
+			Module1.cox(this.m_node, 1);
+		}
+
+		[HandleProcessCorruptedStateExceptions]
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				this.dispose();
+			}
+			else
+			{
+				this.dispose();
+			}
+		}
+
+		public void Dispose()
+		{
+			this.Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}
