@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Material = UnityEngine.Material;
 
 using Unity.Entities;
 using Unity.Physics;
@@ -97,7 +98,7 @@ public class BodySpawner : MonoBehaviour
         {
             BevelRadius = 0f,
             Size = math.float3(size),
-            Center = float3.zero,
+            Center = math.float3(0),
             Orientation = quaternion.identity
         });
 

@@ -68,7 +68,7 @@ public class CodeGUI : WindowGUI
         {
             if (fileLoader.Enabled)
                 fileLoader.CloseWindow();
-            else fileLoader.OpenWindow(reloadFiles: true);
+            else fileLoader.OpenWindow(withSaveButton: true);
         }
 
         if (Button("Compile"))

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Material = UnityEngine.Material;
 using Unity.Entities;
 using Unity.Rendering;
 using Unity.Physics;

@@ -4,6 +4,7 @@ using Unity.Physics;
 using Unity.Transforms;
 using Unity.Mathematics;
 using UnityEngine;
+using Material = UnityEngine.Material;
 using static Unity.Mathematics.math;
 using Nothke.ProtoGUI;
 
@@ -20,6 +21,14 @@ public class DynamiteSpawner : MonoBehaviour
     EntityArchetype dynamiteArch;
     BlobAssetReference<Unity.Physics.Collider> collider;
     MassProperties massProps;
+
+    void Start()
+    {
+        dynamiteArch = new ArchetypeBulder().AddRendering().AddTransforms().AddPhysics().Add(typeof(Dynamite)).Build();
+        rm = DOTSUtils.CreateRenderMesh(material, mesh);
+        collider = DOTSUtils.GetBoxColliderAsset(float3(stickSize));
+        massProps = collider.Value.MassProperties;
+    }
 
     void Update()
     {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.IO;
-using Story;
 using Nothke.ProtoGUI;
 
 public class FileLoaderGUI : WindowGUI

@@ -9,6 +9,14 @@ public class PrePhysicsSetDeltaTimeSystem : ComponentSystem
     public bool isRealTimeStep = false;
 
     public float previousDeltaTime;
+
+    protected override void OnUpdate()
+    {
+        // Keeps the fixed step for PostPhysicsResetDeltaTimeSystem, then sets this frame's physics
+        // step: the frame's delta time in real-time mode, the fixed step otherwise, times timeScale.
+        previousDeltaTime = UnityEngine.Time.fixedDeltaTime;
+        UnityEngine.Time.fixedDeltaTime = (isRealTimeStep ? UnityEngine.Time.deltaTime : previousDeltaTime) * timeScale;
+    }
 }
 
 [UpdateAfter(typeof(ExportPhysicsWorld))]
@@ -26,6 +34,6 @@ public class PostPhysicsResetDeltaTimeSystem : ComponentSystem
     {
         // Puts back the fixed step kept in previousDeltaTime once physics has exported, so later
         // systems see that value and not the physics one.
-        Time.fixedDeltaTime = preSystem.previousDeltaTime;
+        UnityEngine.Time.fixedDeltaTime = preSystem.previousDeltaTime;
     }
 }

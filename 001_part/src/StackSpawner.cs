@@ -212,6 +212,11 @@ public partial class StackSpawner : MonoBehaviour
 
     #region Utility methods
 
+    void CreateBoxColliderAsset()
+    {
+        boxColliderAsset = GetBoxColliderAsset(blockDimensions);
+    }
+
     Entity SpawnBlockEntity()
     {
         var body = manager.CreateEntity(bodyArchetype);

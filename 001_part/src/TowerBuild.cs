@@ -3,6 +3,7 @@ using Unity.Entities;
 using Unity.Rendering;
 using Unity.Mathematics;
 using UnityEngine;
+using Material = UnityEngine.Material;
 using Unity.Physics;
 
 public struct Brick
