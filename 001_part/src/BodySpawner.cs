@@ -110,7 +110,9 @@ public class BodySpawner : MonoBehaviour
     {
         for (int i = 0; i < entities.Count; i++)
         {
-            World.DefaultGameObjectInjectionWorld.EntityManager.DestroyEntity(entities[i]);
+            // Exploded dynamite is already destroyed by ExplodeDynamiteSystem.
+            if (World.DefaultGameObjectInjectionWorld.EntityManager.Exists(entities[i]))
+                World.DefaultGameObjectInjectionWorld.EntityManager.DestroyEntity(entities[i]);
         }
 
         entities.Clear();

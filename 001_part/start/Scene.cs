@@ -23,8 +23,7 @@ public static class Scene
         for (int i = 0; i < 8; i++) corners[i] = new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f);
         cube.vertices = corners;
         cube.triangles = new[] { 0, 2, 3, 0, 3, 1, 4, 5, 7, 4, 7, 6, 0, 1, 5, 0, 5, 4, 2, 6, 7, 2, 7, 3, 0, 4, 6, 0, 6, 2, 1, 3, 7, 1, 7, 5 };
-        var white = new Material { name = "Brick" };
-        var grey = new Material { name = "Brick 2", color = new Color(0.5f, 0.5f, 0.5f) };
+        var brick = new Material { name = "Brick" };
 
         new GameObject("Main Camera").AddComponent<Camera>();
         new GameObject("Globals").AddComponent<Globals>();
@@ -38,11 +37,11 @@ public static class Scene
         codeGUI.fileLoader.windowRect.x = 400;
 
         var tower = new GameObject("Tower").AddComponent<TowerBuilder>();
-        (tower.material, tower.mesh) = (white, cube);
+        (tower.material, tower.mesh) = (brick, cube);
 
         var stack = new GameObject("Stack");
         var spawner = stack.AddComponent<StackSpawner>();
-        (spawner.material, spawner.material2, spawner.mesh) = (white, grey, cube);
+        (spawner.material, spawner.material2, spawner.mesh) = (new Material { name = "Block" }, new Material { name = "Block 2", color = new Color(0.5f, 0.5f, 0.5f) }, cube);
         var toolbox = stack.AddComponent<StackSpawnerGUI>();
         toolbox.magicaVoxelLoaderGUI = new GameObject("MagicaVoxel").AddComponent<MagicaVoxelLoaderGUI>();
         toolbox.magicaVoxelLoaderGUI.Enabled = false;
@@ -52,7 +51,7 @@ public static class Scene
         toolbox.resolutionGUI.windowRect.x = 400;
 
         var bodies = new GameObject("Bodies").AddComponent<BodySpawner>();
-        (bodies.material, bodies.mesh) = (white, cube);
+        (bodies.material, bodies.mesh) = (new Material { name = "Cube" }, cube);
         var dynamite = new GameObject("Dynamite").AddComponent<DynamiteSpawner>();
         (dynamite.material, dynamite.mesh) = (new Material { name = "Dynamite", color = Color.red }, cube);
 
@@ -73,7 +72,7 @@ public static class Scene
         timeScale.AddComponent<AdjustTimeScale>();
         new GameObject("Collision Sounds").AddComponent<CollisionSounds>().clips = new[] { new AudioClip { name = "blank" } };
         var joint = new GameObject("Joint Test").AddComponent<CreateJointTest>();
-        (joint.material, joint.mesh) = (white, cube);
+        (joint.material, joint.mesh) = (new Material { name = "Joint" }, cube);
         new GameObject("Mesh Collider Test").AddComponent<MeshColliderCreateTest>().mesh = cube;
 
         var manager = World.DefaultGameObjectInjectionWorld.EntityManager;
