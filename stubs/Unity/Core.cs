@@ -91,7 +91,6 @@ namespace UnityEngine
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
         public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
-        public override string ToString() => $"(x:{x}, y:{y}, width:{width}, height:{height})";
     }
 
     public struct Ray
@@ -128,7 +127,7 @@ namespace UnityEngine
         public static float fixedDeltaTime = 0.02f;
     }
 
-    public enum KeyCode { None, Backspace, Tab, Return, Escape, Space, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, BackQuote, KeypadEnter, F1, F2, F3, F4 }
+    public enum KeyCode { None, Return, Escape, Space, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, BackQuote, KeypadEnter, F1, F2 }
 
     /// <summary>Fed only by the console player's commands.</summary>
     public static class Input
@@ -159,15 +158,11 @@ namespace UnityEngine
             new Resolution { width = 2560, height = 1440, refreshRate = 60 },
         };
         public static Resolution currentResolution = resolutions[1];
-        public static bool fullScreen = true;
         public static int width => currentResolution.width;
         public static int height => currentResolution.height;
 
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
+        public static void SetResolution(int width, int height, bool fullscreen) =>
             currentResolution = new Resolution { width = width, height = height, refreshRate = currentResolution.refreshRate };
-            fullScreen = fullscreen;
-        }
     }
 
     public static class Application

@@ -11,7 +11,7 @@ namespace Unity.Core
 {
     public struct TimeData
     {
-        public float ElapsedTime, DeltaTime;
+        public float DeltaTime;
     }
 }
 
@@ -240,7 +240,7 @@ namespace Unity.Entities
         public World World { get; private set; }
         public EntityManager EntityManager => World.EntityManager;
         public bool Enabled { get; set; } = true;
-        public TimeData Time => new TimeData { ElapsedTime = UnityEngine.Time.time, DeltaTime = UnityEngine.Time.deltaTime };
+        public TimeData Time => new TimeData { DeltaTime = UnityEngine.Time.deltaTime };
 
         internal void Create(World world)
         {

@@ -14,7 +14,6 @@ namespace Unity.Jobs
     public struct JobHandle
     {
         public void Complete() { }
-        public static JobHandle CombineDependencies(JobHandle a, JobHandle b) => default;
         public static JobHandle CombineDependencies(JobHandle a, JobHandle b, JobHandle c) => default;
     }
 

@@ -137,10 +137,7 @@ namespace UnityEngine
 
     public class AudioClip : Object { }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject, new() => new T();
-    }
+    public class ScriptableObject : Object { }
 
     public class Gradient { }
 

@@ -19,7 +19,7 @@ namespace Unity.Physics
 
     public struct Material
     {
-        [Flags] public enum MaterialFlags : byte { IsTrigger = 1, EnableCollisionEvents = 2 }
+        [Flags] public enum MaterialFlags : byte { EnableCollisionEvents = 2 }
         public MaterialFlags Flags;
         public static Material Default => default;
     }
@@ -180,7 +180,7 @@ namespace Unity.Physics
 
     public static class SimulationCallbacks
     {
-        public enum Phase { PostCreateDispatchPairs, PostCreateContacts, PostCreateContactJacobians, PostSolveJacobians }
+        public enum Phase { PostCreateDispatchPairs }
         public delegate JobHandle Callback(ref ISimulation simulation, ref PhysicsWorld world, JobHandle inputDeps);
     }
 }
@@ -210,12 +210,11 @@ namespace Unity.Physics.Systems
         public void EnqueueCallback(SimulationCallbacks.Phase phase, SimulationCallbacks.Callback callback, JobHandle dependency = default) =>
             callbacks.Add((phase, callback));
 
-        /// <summary>Runs the queued callbacks in phase order, once, as a step would.</summary>
+        /// <summary>Runs the queued callbacks once, as a step would.</summary>
         protected override void OnUpdate()
         {
             var sim = Simulation;
             var world = World.GetExistingSystem<BuildPhysicsWorld>()?.PhysicsWorld ?? default;
-            callbacks.Sort((a, b) => a.Item1.CompareTo(b.Item1));
             foreach (var (_, c) in callbacks) c(ref sim, ref world, default).Complete();
             callbacks.Clear();
         }
