@@ -118,6 +118,8 @@ namespace Unity.Mathematics
         public static float length(float3 v) => MathF.Sqrt(dot(v, v));
         public static float3 normalize(float3 v) => v * (1f / length(v));
         public static float clamp(float v, float min, float max) => MathF.Max(min, MathF.Min(max, v));
+        public static float3 min(float3 a, float3 b) => new float3(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z));
+        public static float3 max(float3 a, float3 b) => new float3(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z));
         public static float3 floor(float3 v) => new float3(MathF.Floor(v.x), MathF.Floor(v.y), MathF.Floor(v.z));
         public static void sincos(float a, out float s, out float c) { s = MathF.Sin(a); c = MathF.Cos(a); }
 

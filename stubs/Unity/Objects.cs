@@ -119,8 +119,8 @@ namespace UnityEngine
                 float3 min = value.Length > 0 ? value[0] : default, max = min;
                 foreach (float3 v in value)
                 {
-                    min = new float3(MathF.Min(min.x, v.x), MathF.Min(min.y, v.y), MathF.Min(min.z, v.z));
-                    max = new float3(MathF.Max(max.x, v.x), MathF.Max(max.y, v.y), MathF.Max(max.z, v.z));
+                    min = math.min(min, v);
+                    max = math.max(max, v);
                 }
                 bounds = new Bounds((min + max) * 0.5f, max - min);
             }

@@ -85,8 +85,8 @@ namespace Unity.Physics
             for (int i = 0; i < v.Length; i++)
             {
                 v[i] = vertices[i];
-                min = new float3(MathF.Min(min.x, v[i].x), MathF.Min(min.y, v[i].y), MathF.Min(min.z, v[i].z));
-                max = new float3(MathF.Max(max.x, v[i].x), MathF.Max(max.y, v[i].y), MathF.Max(max.z, v[i].z));
+                min = math.min(min, v[i]);
+                max = math.max(max, v[i]);
             }
             for (int i = 0; i < t.Length; i++) t[i] = triangles[i];
             return BlobAssetReference<Collider>.Create(new Collider
