@@ -114,6 +114,7 @@ public class GameTests
         Game.Play("frames 1", "type Code: n = abc :: int_slider(\"N\", 0, 5)", "frames 1", "click Code: Compile", "frames 1");
         Assert.Null(code.code);
         Assert.EndsWith("<color=red>Error: The input string 'abc' was not in a correct format.</color>", Game.Pane());
+        Assert.Contains("Script Error! See Edit", Game.Play("click Build!", "frames 2", "gui"));
 
         Game.Play("type Code: print(\"hello \" .. 6 * 7)\\nerror(\"boom\")", "frames 1", "click Code: Compile", "click Code: Execute", "frames 1");
         var pane = Game.Pane().Split('\n');
@@ -147,6 +148,10 @@ public class GameTests
     [Fact]
     public void G5_MagicaVoxelFileIsParsedSharedColoursAndBuiltOnTheGround()
     {
+        Game.LoadTower("classic_tower");
+        Game.Play("click Build!", "frames 1", "click Load MagicaVoxel file", "frames 1", "type Load Magica Voxel File: steps", "click Load Magica Voxel File: Load", "frames 1");
+        Assert.Equal(6, Game.TowerBricks().Count);
+
         Game.Play("key R", "frames 1", "click Load MagicaVoxel file", "frames 1", "click steps", "frames 1");
         Assert.Contains("Bricks in file: 6, unique colors 2", Game.Play("frames 1", "gui"));
         Game.Play("click Load Magica Voxel File: Load", "frames 1");
@@ -332,7 +337,9 @@ public class GameTests
 
         Game.Play("click Apply", "frames 1", "click Accept Changes", "frames 640");
         Assert.Equal(1280, Screen.width);
-        Game.Play("click 1920 x 1080 @ 60Hz", "frames 1", "click Apply", "frames 1", "click Accept Changes", "click Settings", "frames 1");
+        Game.Play("click 1920 x 1080 @ 60Hz", "frames 1", "click Fullscreen", "frames 1", "click Apply", "frames 641");
+        Assert.True(Screen.fullScreen);
+        Game.Play("click Fullscreen", "frames 1", "click Apply", "frames 1", "click Accept Changes", "click Settings", "frames 1");
         Assert.Equal(1920, Screen.width);
     }
 
@@ -374,6 +381,10 @@ public class GameTests
         Game.GetSystem<DebugShockwaveSystem>().Update();
         Assert.Equal(7, DebugShockwaveSystem.explosion.power);
         Game.Manager.DestroyEntity(e);
+        var sounds = CollisionSounds.e;
+        CollisionSounds.e = null;
+        Game.GetSystem<CollisionSoundsSystem>().Update();
+        CollisionSounds.e = sounds;
         foreach (var s in new ComponentSystemBase[] { Game.GetSystem<CollisionSoundsSystem>(), Game.GetSystem<CollisionEventListSystem>(), Game.GetSystem<CollisionEventTestSystem>(), Game.GetSystem<CollisionEventWithCallbackTestSystem>() })
             s.Update();
         Assert.DoesNotContain("Collisions", Game.Play("frames 1", "log"));

@@ -146,16 +146,20 @@ public unsafe class HavokTests
         Assert.True(estimate.CanCancel);
         estimate.Dispose();
         Assert.Equal(1, reporter->m_base.m_referenceCount);
+        estimate.Dispose();
+        Assert.Equal(1, reporter->m_base.m_referenceCount);
     }
 
     class Stream : NativeStreamReader
     {
         public Stream(byte* data, int size) { m_data = data; m_size = size; }
+        public bool Released => m_data == null;
     }
 
     class Memory : MemoryNode
     {
         public Memory(hkMemorySystem.MemoryStatistics.Entry* entry) { m_node = entry; }
+        public bool Released => m_node == null;
     }
 
     [Fact]
@@ -163,9 +167,14 @@ public unsafe class HavokTests
     {
         var entry = New<hkMemorySystem.MemoryStatistics.Entry>();
         entry->m_name = (sbyte*)Marshal.StringToHGlobalAnsi("heap");
-        new Memory(entry).Dispose();
+        var node = new Memory(entry);
+        node.Dispose();
+        Assert.True(node.Released);
+        node.Dispose();
         new Memory(null).Dispose();
-        new Stream((byte*)Marshal.AllocHGlobal(16), 16).Dispose();
+        var stream = new Stream((byte*)Marshal.AllocHGlobal(16), 16);
+        stream.Dispose();
+        Assert.True(stream.Released);
 
         long source = 0x1234, target = 0;
         NativeBufferHandle.CopyFrom((NativeBufferHandle*)&target, (NativeBufferHandle*)&source);

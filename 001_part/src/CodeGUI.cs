@@ -106,6 +106,9 @@ public class CodeGUI : WindowGUI
 
     public bool Execute()
     {
+        if (code == null)
+            return false;
+
         CodeHandler.InjectParameters(code);
         var res = CodeHandler.e.RunScript(code);
 

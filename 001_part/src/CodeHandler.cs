@@ -156,7 +156,7 @@ public class CodeHandler : MonoBehaviour
         }
         Debug.Log($"Script running completed in: {Time.realtimeSinceStartup - stime}");
         // If the script returns nothing, the previously read bricks stay in place.
-        if (res != null)
+        if (res.Table != null)
         {
             ReadValues(res.Table);
             CodeGUI.AddDebugLine($"Success! Spawned {bricks.Length} bricks", false);

@@ -40,7 +40,7 @@ public class CollisionEventWithCallbackTestSystem : JobComponentSystem
         SimulationCallbacks.Callback callback = (ref ISimulation simulation, ref PhysicsWorld world, JobHandle inDeps) =>
         {
             var jobHandle = new CollisionJob().Schedule(m_StepPhysicsWorldSystem.Simulation,
-                ref m_BuildPhysicsWorldSystem.PhysicsWorld, physicsJobDeps);
+                ref m_BuildPhysicsWorldSystem.PhysicsWorld, inDeps);
             jobHandle.Complete();
             return jobHandle;
         };

@@ -70,6 +70,9 @@ public class CollisionSoundsSystem : JobComponentSystem
 
         contactsList.Clear();
 
+        if (!CollisionSounds.e)
+            return inputDeps;
+
         var deps = JobHandle.CombineDependencies(inputDeps, m_BuildPhysicsWorldSystem.FinalJobHandle,
             m_StepPhysicsWorldSystem.FinalSimulationJobHandle);
 

@@ -52,7 +52,7 @@ public class MagicaVoxelLoaderGUI : WindowGUI
     {
         scrollPos = GUILayout.BeginScrollView(scrollPos, GUILayout.Height(250));
 
-        if (filePaths != null || filePaths.Length == 0)
+        if (filePaths != null && filePaths.Length > 0)
         {
             for (int i = 0; i < filePaths.Length; i++)
             {
@@ -83,11 +83,10 @@ public class MagicaVoxelLoaderGUI : WindowGUI
             if (!string.IsNullOrEmpty(activeFileName))
             {
                 string filePath = ToPath(activeFileName);
-                // Build uses the bricks from the last parsed file; the typed name only decides
-                // whether it runs.
                 if (File.Exists(filePath))
                 {
                     // load file
+                    CodeHandler.e.ParseMagicaVoxelFile(filePath);
                     StackSpawner.e.ClearBlocks();
                     CodeHandler.e.Build();
                     CloseWindow();

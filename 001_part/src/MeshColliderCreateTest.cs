@@ -51,6 +51,7 @@ public class MeshColliderCreateTest : MonoBehaviour
 
         var result = wrapped[0];
         Debug.Log(result.Value.Type);
+        result.Dispose();
         vertices.Dispose();
         indices.Dispose();
         wrapped.Dispose();

@@ -69,7 +69,7 @@ public class ResolutionWindow : WindowGUI
         {
             // Read before SetResolution so the revert returns to the mode in use before Apply.
             lastResolution = Screen.currentResolution;
-            lastFullscreen = fullscreen;
+            lastFullscreen = Screen.fullScreen;
             timeAtAccept = Time.realtimeSinceStartup;
             waitMode = true;
 

@@ -160,9 +160,13 @@ namespace UnityEngine
         public static Resolution currentResolution = resolutions[1];
         public static int width => currentResolution.width;
         public static int height => currentResolution.height;
+        public static bool fullScreen = true;
 
-        public static void SetResolution(int width, int height, bool fullscreen) =>
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
             currentResolution = new Resolution { width = width, height = height, refreshRate = currentResolution.refreshRate };
+            fullScreen = fullscreen;
+        }
     }
 
     public static class Application

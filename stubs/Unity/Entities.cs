@@ -153,6 +153,7 @@ namespace Unity.Entities
         T[] box;
         public static BlobAssetReference<T> Create(T value) => new BlobAssetReference<T> { box = new[] { value } };
         public ref T Value => ref box[0];
+        public void Dispose() => box = null;
         public override string ToString() => box == null ? "null" : $"Blob({box[0]})";
     }
 

@@ -26,6 +26,7 @@ namespace Havok.Vdb
 				Module1.blw(entry, 1u);
 			}
 			Module1.cox(this.m_node, 1);
+			this.m_node = null;
 		}
 
 		[HandleProcessCorruptedStateExceptions]

@@ -70,6 +70,7 @@ namespace Havok.Vdb
 			{
 				Module1.buu((hkReferencedObject*)tree);
 			}
+			this.m_tree = null;
 		}
 
 		#region ITimerNode Interface

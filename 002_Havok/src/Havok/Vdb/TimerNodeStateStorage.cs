@@ -31,6 +31,8 @@ namespace Havok.Vdb
 
 		private ConcurrentDictionary<string, TimerNodeState> m_timerPathToStateMap;
 
+		private static readonly object s_hueLock = new object();
+
 	    public TimerNodeStateStorage(StatsHandler handler, PerfStatsType type)
 		{
 		    m_handler = handler;
@@ -71,8 +73,12 @@ namespace Havok.Vdb
 		{
 		    var res = new TimerNodeState();
 		    res.Enabled = ITimerNode.EnabledFlags.Default;
-            var packedColor = Module1.crc(Module1.aox * 0.00390625f, .6f, 1, 1);
-            Module1.aox = (Module1.aox + 77) % 256;
+            uint packedColor;
+            lock (s_hueLock)
+            {
+                packedColor = Module1.crc(Module1.aox * 0.00390625f, .6f, 1, 1);
+                Module1.aox = (Module1.aox + 77) % 256;
+            }
             var color = Module1.blu(packedColor);
 		    res.Color = color;
 		    return res;

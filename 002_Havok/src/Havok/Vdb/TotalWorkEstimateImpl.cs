@@ -57,7 +57,11 @@ namespace Havok.Vdb
 		private unsafe void dispose()
 		{
 			Module1.btz(Module1.bsv());
-			Module1.buu((hkReferencedObject*)m_reporter);
+			if (m_reporter != null)
+			{
+				Module1.buu((hkReferencedObject*)m_reporter);
+			}
+			m_reporter = null;
 		}
 
 		/// <summary>

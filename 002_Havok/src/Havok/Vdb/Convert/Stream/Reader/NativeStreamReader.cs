@@ -22,6 +22,7 @@ namespace Havok.Vdb.Convert.Stream.Reader
 		{
 			Module1.btz(Module1.bsv());
 			Module1.ctq(this.m_data, this.m_size);
+			this.m_data = null;
 		}
 
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
