@@ -11,12 +11,12 @@ internal struct NativeBufferHandle
 	[SpecialName]
 	public unsafe static void CopyFrom(NativeBufferHandle* target, NativeBufferHandle* source)
 	{
-		Module1.cla(target, source);
+		Module1.copyBufferHandle(target, source);
 	}
 
 	[SpecialName]
 	public unsafe static void Destroy(NativeBufferHandle* target)
 	{
-		Module1.clb(target);
+		Module1.destroyBufferHandle(target);
 	}
 }

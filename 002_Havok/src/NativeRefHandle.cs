@@ -11,12 +11,12 @@ internal struct NativeRefHandle
 	[SpecialName]
 	public unsafe static void CopyFrom(NativeRefHandle* target, NativeRefHandle* source)
 	{
-		Module1.ccr(target, source);
+		Module1.copyRefHandle(target, source);
 	}
 
 	[SpecialName]
 	public unsafe static void Destroy(NativeRefHandle* target)
 	{
-		Module1.ccs(target);
+		Module1.destroyRefHandle(target);
 	}
 }

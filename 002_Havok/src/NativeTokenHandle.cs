@@ -11,13 +11,13 @@ internal struct NativeTokenHandle
 	[SpecialName]
 	public unsafe static void CopyFrom(NativeTokenHandle* target, NativeTokenHandle* source)
 	{
-		Module1.cqn(target, source);
+		Module1.copyTokenHandle(target, source);
 	}
 
 	[SpecialName]
 	public unsafe static void Destroy(NativeTokenHandle* target)
 	{
-		Module1.cqo(target);
+		Module1.destroyTokenHandle(target);
 	}
 }
 
@@ -30,12 +30,12 @@ internal struct NativeIdHandle
 	[SpecialName]
 	public unsafe static void CopyFrom(NativeIdHandle* target, NativeIdHandle* source)
 	{
-		Module1.cqp(target, source);
+		Module1.copyIdHandle(target, source);
 	}
 
 	[SpecialName]
 	public unsafe static void Destroy(NativeIdHandle* target)
 	{
-		Module1.cqq(target);
+		Module1.destroyIdHandle(target);
 	}
 }

@@ -11,12 +11,12 @@ internal struct hkMonitorStreamFrameInfo
 	[SpecialName]
 	public unsafe static void CopyFrom(hkMonitorStreamFrameInfo* target, hkMonitorStreamFrameInfo* source)
 	{
-		Module1.bne(target, source);
+		Module1.copyMonitorStreamFrameInfo(target, source);
 	}
 
 	[SpecialName]
 	public unsafe static void Destroy(hkMonitorStreamFrameInfo* target)
 	{
-		Module1.bwa((hkStringPtr*)target);
+		Module1.destroyStringPtr((hkStringPtr*)target);
 	}
 }

@@ -18,13 +18,13 @@ namespace hkReflect
 		[SpecialName]
 		public unsafe static void CopyFrom(CompoundVar* target, CompoundVar* source)
 		{
-			Module1.cxk(target, source);
+			Module1.copyCompoundVar(target, source);
 		}
 
 		[SpecialName]
 		public unsafe static void Destroy(CompoundVar* target)
 		{
-			Module1.cxj(target);
+			Module1.destroyCompoundVar(target);
 		}
 	}
 

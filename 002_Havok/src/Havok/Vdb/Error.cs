@@ -22,20 +22,20 @@ namespace Havok.Vdb
 
 		public unsafe static void SetTypeIsEnabled(int type, [MarshalAs(UnmanagedType.U1)] bool enabled)
 		{
-			hkVdbDefaultErrorFilter* filter = Module1.cgw();
+			hkVdbDefaultErrorFilter* filter = Module1.getDefaultErrorFilter();
 			if (filter != null)
 			{
-				Module1.cgv(filter, (hkVdbError.Enum)type, enabled);
+				Module1.setErrorEnabled(filter, (hkVdbError.Enum)type, enabled);
 			}
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe static bool IsTypeEnabled(int type)
 		{
-			hkVdbDefaultErrorFilter* filter = Module1.cgw();
+			hkVdbDefaultErrorFilter* filter = Module1.getDefaultErrorFilter();
 			if (filter != null)
 			{
-				return Module1.cgu(filter, (hkVdbError.Enum)type) != 0u;
+				return Module1.isErrorEnabled(filter, (hkVdbError.Enum)type) != 0u;
 			}
 			return true;
 		}
@@ -47,10 +47,10 @@ namespace Havok.Vdb
 		/// <param name="enabled">enable or disable </param>
 		public unsafe static void SetIsEnabled(uint id, [MarshalAs(UnmanagedType.U1)] bool enabled)
 		{
-			hkVdbDefaultErrorFilter* filter = Module1.cgw();
+			hkVdbDefaultErrorFilter* filter = Module1.getDefaultErrorFilter();
 			if (filter != null)
 			{
-				Module1.cgv(filter, id, enabled);
+				Module1.setErrorEnabled(filter, id, enabled);
 			}
 		}
 
@@ -64,10 +64,10 @@ namespace Havok.Vdb
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe static bool IsEnabled(uint id)
 		{
-			hkVdbDefaultErrorFilter* filter = Module1.cgw();
+			hkVdbDefaultErrorFilter* filter = Module1.getDefaultErrorFilter();
 			if (filter != null)
 			{
-				return Module1.cgu(filter, id) != 0u;
+				return Module1.isErrorEnabled(filter, id) != 0u;
 			}
 			return true;
 		}

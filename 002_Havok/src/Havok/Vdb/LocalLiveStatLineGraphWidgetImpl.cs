@@ -19,14 +19,14 @@ namespace Havok.Vdb
 			{
 				if ((this.m_widget == null) && value)
 				{
-					hkgVdbLocalLiveStatLineGraphWidget* memory = (hkgVdbLocalLiveStatLineGraphWidget*)Module1.caj(560UL);
+					hkgVdbLocalLiveStatLineGraphWidget* memory = (hkgVdbLocalLiveStatLineGraphWidget*)Module1.allocLocalLiveStatLineGraphWidget(560UL);
 					bool constructed = false;
 					hkgVdbLocalLiveStatLineGraphWidget* widget;
 					try
 					{
 						if (memory != null)
 						{
-							widget = Module1.cal(memory);
+							widget = Module1.constructLocalLiveStatLineGraphWidget(memory);
 							constructed = true;
 						}
 						else
@@ -39,7 +39,7 @@ namespace Havok.Vdb
 					{
 						if (!constructed)
 						{
-							Module1.cak(memory, 560UL);
+							Module1.freeLocalLiveStatLineGraphWidget(memory, 560UL);
 						}
 					}
 					this.m_widget = (hkgVdbWidget*)widget;

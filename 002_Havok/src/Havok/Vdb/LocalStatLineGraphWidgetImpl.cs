@@ -19,14 +19,14 @@ namespace Havok.Vdb
 			{
 				if ((this.m_widget == null) && value)
 				{
-					hkgVdbLocalStatLineGraphWidget* memory = (hkgVdbLocalStatLineGraphWidget*)Module1.cag(560UL);
+					hkgVdbLocalStatLineGraphWidget* memory = (hkgVdbLocalStatLineGraphWidget*)Module1.allocLocalStatLineGraphWidget(560UL);
 					bool constructed = false;
 					hkgVdbLocalStatLineGraphWidget* widget;
 					try
 					{
 						if (memory != null)
 						{
-							widget = Module1.cai(memory);
+							widget = Module1.constructLocalStatLineGraphWidget(memory);
 							constructed = true;
 						}
 						else
@@ -39,7 +39,7 @@ namespace Havok.Vdb
 					{
 						if (!constructed)
 						{
-							Module1.cah(memory, 560UL);
+							Module1.freeLocalStatLineGraphWidget(memory, 560UL);
 						}
 					}
 					this.m_widget = (hkgVdbWidget*)widget;

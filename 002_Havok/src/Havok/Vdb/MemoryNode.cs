@@ -19,13 +19,13 @@ namespace Havok.Vdb
 
 		private unsafe void dispose()
 		{
-			Module1.btz(Module1.bsv());
+			Module1.setThreadMemoryContext(Module1.getMemoryContext());
 			hkMemorySystem.MemoryStatistics.Entry* entry = this.m_node;
 			if (entry != null)
 			{
-				Module1.blw(entry, 1u);
+				Module1.destroyMemoryStatisticsEntry(entry, 1u);
 			}
-			Module1.cox(this.m_node, 1);
+			Module1.freeMemoryStatisticsEntry(this.m_node, 1);
 			this.m_node = null;
 		}
 

@@ -24,14 +24,14 @@ namespace Havok.Vdb
 			{
 				if ((this.m_widget == null) && value)
 				{
-					hkgVdbStatLineGraphWidget* memory = (hkgVdbStatLineGraphWidget*)Module1.cad(560UL);
+					hkgVdbStatLineGraphWidget* memory = (hkgVdbStatLineGraphWidget*)Module1.allocStatLineGraphWidget(560UL);
 					bool constructed = false;
 					hkgVdbStatLineGraphWidget* widget;
 					try
 					{
 						if (memory != null)
 						{
-							widget = Module1.caf(memory);
+							widget = Module1.constructStatLineGraphWidget(memory);
 							constructed = true;
 						}
 						else
@@ -44,7 +44,7 @@ namespace Havok.Vdb
 					{
 						if (!constructed)
 						{
-							Module1.cae(memory, 560UL);
+							Module1.freeStatLineGraphWidget(memory, 560UL);
 						}
 					}
 					this.m_widget = (hkgVdbWidget*)widget;

@@ -33,7 +33,7 @@ namespace Havok.Vdb
 
 		    if (rootTree != null)
 		    {
-		        Module1.but((hkReferencedObject*)rootTree);
+		        Module1.addReference((hkReferencedObject*)rootTree);
 		    }
 		}
 
@@ -41,12 +41,12 @@ namespace Havok.Vdb
         {
             m_stateStorage = stateStorage;
             m_tree = tree;
-            m_node = (hkMonitorStreamAnalyzer.Node*)Module1.cod(tree);
+            m_node = (hkMonitorStreamAnalyzer.Node*)Module1.getTreeRoot(tree);
             m_state = stateStorage.GetOrCreateTimerState(this);
 
             if (tree != null)
             {
-                Module1.but((hkReferencedObject*)tree);
+                Module1.addReference((hkReferencedObject*)tree);
             }
         }
 
@@ -64,11 +64,11 @@ namespace Havok.Vdb
 
 		private unsafe void dispose()
 		{
-			Module1.btz(Module1.bsv());
+			Module1.setThreadMemoryContext(Module1.getMemoryContext());
 			hkVdbStatsDeprecatedTree* tree = this.m_tree;
 			if (tree != null)
 			{
-				Module1.buu((hkReferencedObject*)tree);
+				Module1.removeReference((hkReferencedObject*)tree);
 			}
 			this.m_tree = null;
 		}
@@ -84,7 +84,7 @@ namespace Havok.Vdb
 		{
 			get
 			{
-                return m_node != null ? Module1.cnn(m_node) : 0;
+                return m_node != null ? Module1.sumNodeValues(m_node) : 0;
 			}
 		}
 
@@ -92,7 +92,7 @@ namespace Havok.Vdb
         {
             get
             {
-                return m_node != null ? Module1.cno(m_node) : 0;
+                return m_node != null ? Module1.sumNodeCounts(m_node) : 0;
             }
         }
 

@@ -76,10 +76,10 @@ namespace Havok.Vdb
             uint packedColor;
             lock (s_hueLock)
             {
-                packedColor = Module1.crc(Module1.aox * 0.00390625f, .6f, 1, 1);
-                Module1.aox = (Module1.aox + 77) % 256;
+                packedColor = Module1.packHsvaAsArgb(Module1.nextHue * 0.00390625f, .6f, 1, 1);
+                Module1.nextHue = (Module1.nextHue + 77) % 256;
             }
-            var color = Module1.blu(packedColor);
+            var color = Module1.colorFromArgb(packedColor);
 		    res.Color = color;
 		    return res;
 		}

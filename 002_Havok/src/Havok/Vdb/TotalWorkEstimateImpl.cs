@@ -45,7 +45,7 @@ namespace Havok.Vdb
         public unsafe TotalWorkEstimateImpl(hkVdbProgressReporter* reporter, [MarshalAs(UnmanagedType.U1)] bool canCancel)
 		{
             m_reporter = reporter;
-            Module1.but((hkReferencedObject*)m_reporter);
+            Module1.addReference((hkReferencedObject*)m_reporter);
             this.CanCancel = canCancel;
         }
 
@@ -56,10 +56,10 @@ namespace Havok.Vdb
 
 		private unsafe void dispose()
 		{
-			Module1.btz(Module1.bsv());
+			Module1.setThreadMemoryContext(Module1.getMemoryContext());
 			if (m_reporter != null)
 			{
-				Module1.buu((hkReferencedObject*)m_reporter);
+				Module1.removeReference((hkReferencedObject*)m_reporter);
 			}
 			m_reporter = null;
 		}
@@ -189,7 +189,7 @@ namespace Havok.Vdb
 		/// </returns>
 		public static ulong GetTickCount()
 		{
-			return Module1.bwh();
+			return Module1.getTickCount();
 		}
 
 		/// <summary>
@@ -200,7 +200,7 @@ namespace Havok.Vdb
 		/// </returns>
 		public static ulong GetTicksPerSecond()
 		{
-			return Module1.bwj();
+			return Module1.getTicksPerSecond();
 		}
 	}
 }

@@ -20,8 +20,8 @@ namespace Havok.Vdb.Convert.Stream.Reader
 
 		private unsafe void dispose()
 		{
-			Module1.btz(Module1.bsv());
-			Module1.ctq(this.m_data, this.m_size);
+			Module1.setThreadMemoryContext(Module1.getMemoryContext());
+			Module1.freeStreamBuffer(this.m_data, this.m_size);
 			this.m_data = null;
 		}
 
