@@ -95,7 +95,7 @@ namespace Havok.Vdb
 		{
 			get
 			    {
-			    	return m_disposed ? (long)0 : m_nativeObject.Ptr;
+			    	return m_disposed ? 0 : m_nativeObject.Ptr;
 			    }
 		}
 
@@ -103,7 +103,7 @@ namespace Havok.Vdb
 		{
 			get
 			    {
-			    	return m_disposed ? (long)0 : m_nativeObject.Type;
+			    	return m_disposed ? 0 : m_nativeObject.Type;
 			    }
 		}
 

@@ -20,10 +20,9 @@ namespace Havok.Vdb
 		private unsafe void dispose()
 		{
 			Module1.setThreadMemoryContext(Module1.getMemoryContext());
-			hkMemorySystem.MemoryStatistics.Entry* entry = this.m_node;
-			if (entry != null)
+			if (this.m_node != null)
 			{
-				Module1.destroyMemoryStatisticsEntry(entry, 1u);
+				Module1.destroyMemoryStatisticsEntry(this.m_node, 1u);
 			}
 			Module1.freeMemoryStatisticsEntry(this.m_node, 1);
 			this.m_node = null;

@@ -71,7 +71,6 @@ namespace Havok.Vdb
 		    long ptr = obj.Ptr;
 		    if (ptr != 0)
 		    {
-		        set = null;
 		        if (!TryGetValue(ptr, out set))
 		        {
 		            set = ResurrectableWeakRefList.Create();

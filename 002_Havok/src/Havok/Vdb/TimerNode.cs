@@ -65,10 +65,9 @@ namespace Havok.Vdb
 		private unsafe void dispose()
 		{
 			Module1.setThreadMemoryContext(Module1.getMemoryContext());
-			hkVdbStatsDeprecatedTree* tree = this.m_tree;
-			if (tree != null)
+			if (this.m_tree != null)
 			{
-				Module1.removeReference((hkReferencedObject*)tree);
+				Module1.removeReference((hkReferencedObject*)this.m_tree);
 			}
 			this.m_tree = null;
 		}

@@ -16,7 +16,7 @@ namespace Havok.Vdb
 		{
 		    _Path = "";
 		    _Name = "";
-		    bool found = false;
+		    bool constructed = false;
 		    try
 		    {
 			    if (fullPathAndName != null)
@@ -35,11 +35,11 @@ namespace Havok.Vdb
 			    }
 
 			    m_state = stateStorage.GetOrCreateTimerState(this);
-			    found = true;
+			    constructed = true;
             }
             finally
             {
-                if (found == false)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }

@@ -79,8 +79,7 @@ namespace Havok.Vdb
                 packedColor = Module1.packHsvaAsArgb(Module1.nextHue * 0.00390625f, .6f, 1, 1);
                 Module1.nextHue = (Module1.nextHue + 77) % 256;
             }
-            var color = Module1.colorFromArgb(packedColor);
-		    res.Color = color;
+		    res.Color = Module1.colorFromArgb(packedColor);
 		    return res;
 		}
 
