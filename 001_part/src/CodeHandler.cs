@@ -389,9 +389,9 @@ public class CodeHandler : MonoBehaviour
 
             if (!found)
             {
-                var client = new BrickRenderer { color = coloru32 };
-                client.r_id = idColor;
-                renderers.Add(client );
+                var brickRenderer = new BrickRenderer { color = coloru32 };
+                brickRenderer.r_id = idColor;
+                renderers.Add(brickRenderer);
                 uniqueColors.Add(coloru32);
             }
 

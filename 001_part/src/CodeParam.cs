@@ -18,8 +18,7 @@ public abstract class CodeParam
 
     static float FParse(string fstr)
     {
-        var result = float.Parse(fstr, NumberStyles.Number, invc);
-        return result;
+        return float.Parse(fstr, NumberStyles.Number, invc);
     }
 
     /// <summary>

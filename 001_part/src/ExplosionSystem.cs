@@ -8,7 +8,6 @@ using Unity.Rendering;
 using Unity.Transforms;
 using UnityEngine;
 
-using SQ = Unity.Mathematics.math;
 using quaternion = Unity.Mathematics.quaternion;
 using Random = Unity.Mathematics.Random;
 
@@ -30,13 +29,13 @@ public class ExplosionSystem : JobComponentSystem
             for (int i = 0; i < dynamites.Length; i++)
             {
                 float3 diff = translation.Value - dynamites[i].explosionPoint;
-                float3 forceDir = SQ.normalize(diff);
+                float3 forceDir = math.normalize(diff);
 
                 float distFromExpCenter = (currentTime - dynamites[i].timeExploded) * speedOfSound;
                 float shockwaveWidth = distFromExpCenter * 0.3f;
 
                 float shockwaveDist = distFromExpCenter * distFromExpCenter;
-                float lsq = SQ.lengthsq(diff);
+                float lsq = math.lengthsq(diff);
                 float sqrDistance = lsq / shockwaveDist;
                 float speedFactor = dynamites[i].power * sqrDistance / shockwaveDist;
 
@@ -220,9 +219,9 @@ public class ExplodeAllSystem : JobComponentSystem
     [BurstCompile]
     struct ExplodeAllSystemJob : IJobForEach<Dynamite>
     {
-        public void Execute(ref Dynamite c0)
+        public void Execute(ref Dynamite dynamite)
         {
-            c0.power = -c0.power;
+            dynamite.power = -dynamite.power;
         }
     }
 

@@ -111,8 +111,7 @@ public class FileLoaderGUI : WindowGUI
 
     string ToPath(string name)
     {
-        var path = "Towers/" + name + ".lua";
-        return path;
+        return "Towers/" + name + ".lua";
     }
 
     string FromPath(string path)

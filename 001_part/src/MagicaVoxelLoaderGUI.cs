@@ -21,8 +21,7 @@ public class MagicaVoxelLoaderGUI : WindowGUI
     /// </summary>
     public string[] GetFilePaths()
     {
-        var files = Directory.GetFiles(FOLDER_PATH);
-        return files;
+        return Directory.GetFiles(FOLDER_PATH);
     }
 
     private void Start()
@@ -76,7 +75,7 @@ public class MagicaVoxelLoaderGUI : WindowGUI
         // A name can also be typed by hand; ToPath adds the folder and extension, e.g. "tower"
         // becomes "MagicaVoxel/tower.ply".
         activeFileName = GUILayout.TextField(activeFileName, GUILayout.Width(WINDOW_WIDTH));
-        GUILayout.Label($"Bricks in file: {CodeHandler.e.TotalBricks}, unique colors {CodeHandler.e.TotalRenderers}"); ;
+        GUILayout.Label($"Bricks in file: {CodeHandler.e.TotalBricks}, unique colors {CodeHandler.e.TotalRenderers}");
         GUILayout.BeginHorizontal();
         if (Button("Load"))
         {

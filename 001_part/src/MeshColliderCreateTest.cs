@@ -28,7 +28,7 @@ public class MeshColliderCreateTest : MonoBehaviour
 
         for (int i = 0; i < mesh.vertexCount; i++)
         {
-            vertices[i] = (float3)mesh.vertices[i];
+            vertices[i] = mesh.vertices[i];
         }
 
         for (int i = 0; i < indices.Length; i++)

@@ -7,7 +7,6 @@ using Unity.Physics;
 using Unity.Transforms;
 using UnityEngine;
 
-using SQ = Unity.Mathematics.math;
 using quaternion = Unity.Mathematics.quaternion;
 
 public class PlayerMovementSystem : JobComponentSystem
@@ -21,13 +20,13 @@ public class PlayerMovementSystem : JobComponentSystem
 
         public void Execute(ref PhysicsVelocity velocity, [ReadOnly] ref Rotation rotation)
         {
-            var forward = SQ.forward(rotation.Value);
-            var left = SQ.cross(forward, SQ.up());
-            float3 dir = SQ.normalize(forward * input.y - left * input.x);
+            var forward = math.forward(rotation.Value);
+            var left = math.cross(forward, math.up());
+            float3 dir = math.normalize(forward * input.y - left * input.x);
 
             if (input.x != 0 || input.y != 0)
             {
-                if (SQ.length(velocity.Linear) < 5)
+                if (math.length(velocity.Linear) < 5)
                 {
                     velocity.Linear += dir * dt * 20;
                 }
@@ -55,9 +54,9 @@ public class PlayerJumpSystem : JobComponentSystem
     private struct PlayerJumpSystemJob : IJobForEach<PhysicsVelocity>
     {
         public float jumpVelocity;
-        public void Execute(ref PhysicsVelocity c0)
+        public void Execute(ref PhysicsVelocity velocity)
         {
-            c0.Linear += new float3(0, jumpVelocity, 0);
+            velocity.Linear += new float3(0, jumpVelocity, 0);
         }
     }
 

@@ -17,7 +17,7 @@ public class AttachCamera : ComponentSystem
     protected override void OnUpdate()
     {
         Transform camt = Camera.main.transform; // Since entities aren't GO's, we use unity legacy camera
-        Entities.ForEach((ref Translation translation, ref Rotation rotation, ref Player b1) =>
+        Entities.ForEach((ref Translation translation, ref Rotation rotation, ref Player player) =>
         {
             camt.position = translation.Value + new float3(0, 0.8f, 0);
             camt.rotation = rotation.Value;
@@ -33,7 +33,7 @@ public class SetCameraToPlayerHeadSystem : ComponentSystem
     {
         Transform camt = Camera.main.transform; // Since entities aren't GO's, we use Unity legacy camera
 
-        Entities.ForEach((ref Translation translation, ref LookAngle lookAngle, ref Player b1) =>
+        Entities.ForEach((ref Translation translation, ref LookAngle lookAngle, ref Player player) =>
         {
             camt.position = translation.Value + new float3(0, 0.8f, 0);
 
@@ -57,7 +57,7 @@ public class PlayerLookSystem2 : ComponentSystem
         Transform camt = Camera.main.transform;
         float limit = 88.2f * Mathf.Deg2Rad;
 
-        Entities.ForEach((ref Rotation rotation, ref LookAngle lookAngle, ref Player b1) =>
+        Entities.ForEach((ref Rotation rotation, ref LookAngle lookAngle, ref Player player) =>
         {
             lookAngle.value += mouseDelta * Time.DeltaTime * 5;
             lookAngle.value.y = math.clamp(lookAngle.value.y, -limit, limit);
