@@ -67,7 +67,7 @@ static class Game
         return With<NonUniformScale>().Where(e => Manager.GetSharedComponentData<RenderMesh>(e).material is var m && (m == stack.material || m == stack.material2)).ToList();
     }
 
-    public static void LoadTower(string name) => Play("click Load Tower", "frames 1", $"click Save/Load: {name}", "click Save/Load: Load", "frames 1");
+    public static void LoadTower(string name) => Play("click Load Tower", "frames 2", $"click Save/Load: {name}", "click Save/Load: Load", "frames 1");
 }
 
 public class GameTests
@@ -227,7 +227,7 @@ public class GameTests
     [Fact]
     public void G9_CleanUpRemovesThrownItemsAndCleanUpEverythingAllBlocks()
     {
-        Game.Play("key R", "frames 1", "click Cube", "mouse 1400 540", "lmb 2", "frames 2");
+        Game.Play("key R", "click Clean up", "frames 1", "click Cube", "mouse 1400 540", "lmb 2", "frames 2");
         Assert.Equal(2, BodySpawner.entities.Count);
         Game.Play("click Clean up", "frames 1");
         Assert.Empty(BodySpawner.entities);
@@ -297,6 +297,7 @@ public class GameTests
     {
         var player = Assert.Single(Game.With<Player>());
         Game.Manager.SetComponentData(player, new PhysicsVelocity());
+        Game.Manager.SetComponentData(player, new LookAngle());
         Game.Play("axis Vertical 1 3", "frames 3");
         Assert.Equal(new float3(0, 0, 1), Game.Get<PhysicsVelocity>(player).Linear);
         Game.Play("key Space", "axis Mouse X 1 2", "frames 2");
