@@ -79,14 +79,14 @@ public class GameTests
     }
 
     [Fact]
-    public void G1_StartLoadsAndExecutesTheClassicTower()
+    public void StartLoadsAndExecutesTheClassicTower()
     {
         Assert.Contains("Found 1 types, 2 renderers and 240 bricks", Game.StartLog);
         Assert.Equal("Success! Spawned 240 bricks", Game.StartPane);
     }
 
     [Fact]
-    public void G3_ParametersAreInjectedAndTheTowerBuilt()
+    public void ParametersAreInjectedAndTheTowerBuilt()
     {
         Game.LoadTower("classic_tower");
         Game.Play("set Width 2", "set Height 3", "set Length 1.5", "frames 1", "click Two colours", "click Build!", "frames 1");
@@ -107,7 +107,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G2_LuaErrorsAndBadParameterLinesShowRedInTheCodePane()
+    public void LuaErrorsAndBadParameterLinesShowRedInTheCodePane()
     {
         var code = UnityEngine.Object.FindObjectOfType<CodeGUI>();
         code.Enabled = true;
@@ -127,7 +127,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G4_SaveWritesTheEditorAndLoadFillsItAndCompiles()
+    public void SaveWritesTheEditorAndLoadFillsItAndCompiles()
     {
         var code = UnityEngine.Object.FindObjectOfType<CodeGUI>();
         code.Enabled = true;
@@ -146,7 +146,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G5_MagicaVoxelFileIsParsedSharedColoursAndBuiltOnTheGround()
+    public void MagicaVoxelFileIsParsedSharedColoursAndBuiltOnTheGround()
     {
         Game.LoadTower("classic_tower");
         Game.Play("click Build!", "frames 1", "click Load MagicaVoxel file", "frames 1", "type Load Magica Voxel File: steps", "click Load Magica Voxel File: Load", "frames 1");
@@ -168,7 +168,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G6_KeyRSpawnsFourStaggeredWallsThatATowerBuildClears()
+    public void KeyRSpawnsFourStaggeredWallsThatATowerBuildClears()
     {
         Game.Play("key R", "frames 1");
         var blocks = Game.StackBlocks();
@@ -183,7 +183,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G7_ACubeLeavesTheCameraAlongTheMouseRayUnlessTheMouseIsOverAWindow()
+    public void ACubeLeavesTheCameraAlongTheMouseRayUnlessTheMouseIsOverAWindow()
     {
         Game.Play("click Clean up", "click Cube", "set Mass 2", "set Size 0.6", "frames 1", "mouse 1400 200", "lmb 1", "frames 1");
         var cube = Assert.Single(BodySpawner.entities);
@@ -202,7 +202,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G8_DynamiteFusesExplodesPushesAndIsRemoved()
+    public void DynamiteFusesExplodesPushesAndIsRemoved()
     {
         Game.Play("key R", "frames 1", "click Clean up", "click Dynamite", "frames 1", "set Fuse T 0.2", "frames 1", "mouse 1400 540", "lmb 1", "frames 1");
         var stick = Assert.Single(BodySpawner.entities);
@@ -225,7 +225,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G9_CleanUpRemovesThrownItemsAndCleanUpEverythingAllBlocks()
+    public void CleanUpRemovesThrownItemsAndCleanUpEverythingAllBlocks()
     {
         Game.Play("key R", "click Clean up", "frames 1", "click Cube", "mouse 1400 540", "lmb 2", "frames 2");
         Assert.Equal(2, BodySpawner.entities.Count);
@@ -239,7 +239,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G10_LaminarAndTurbulentWindChangeVelocities()
+    public void LaminarAndTurbulentWindChangeVelocities()
     {
         Game.LoadTower("classic_tower");
         Game.Play("click Build!", "click Wind", "frames 1", "set Toolbox: Gain 0.5", "set Azimuth 90", "frames 2");
@@ -261,7 +261,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G11_PhysicsSettingsReachTheStepAndTheirSystems()
+    public void PhysicsSettingsReachTheStepAndTheirSystems()
     {
         Game.Play("click Physics settings", "frames 1", "set Gravity -3", "set Substeps 8", "set Speed of sound 500", "set Timescale 2", "click Step: Variable Time", "frames 2");
         var step = Game.Get<PhysicsStep>(Assert.Single(Game.With<PhysicsStep>()));
@@ -293,7 +293,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G12_PlayerMovesJumpsLooksAndHasNoInertia()
+    public void PlayerMovesJumpsLooksAndHasNoInertia()
     {
         var player = Assert.Single(Game.With<Player>());
         Game.Manager.SetComponentData(player, new PhysicsVelocity());
@@ -310,7 +310,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G13_HidePauseResumeAndQuit()
+    public void HidePauseResumeAndQuit()
     {
         Assert.DoesNotContain("[Toolbox]", Game.Play("key BackQuote", "frames 1", "gui"));
         Assert.Contains("[Toolbox]", Game.Play("key BackQuote", "frames 1", "gui"));
@@ -328,7 +328,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G14_ResolutionAppliesAndRevertsUnlessAccepted()
+    public void ResolutionAppliesAndRevertsUnlessAccepted()
     {
         Game.Play("click Settings", "frames 1", "click 1280 x 720 @ 60Hz", "frames 1", "click Apply", "frames 1");
         Assert.Equal(1280, Screen.width);
@@ -345,7 +345,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G15_ScrollChangesTheTimeScaleAndTheLabel()
+    public void ScrollChangesTheTimeScaleAndTheLabel()
     {
         Game.Play("axis Mouse ScrollWheel -1 2", "frames 2");
         Assert.Equal(0.8f, UnityEngine.Time.timeScale, 5);
@@ -356,7 +356,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G16_JointTestJoinsTwoBoxesAndKeyABuildsAMeshCollider()
+    public void JointTestJoinsTwoBoxesAndKeyABuildsAMeshCollider()
     {
         var joint = Game.Get<PhysicsJoint>(Assert.Single(Game.With<PhysicsJoint>()));
         Assert.True(Game.Manager.Exists(joint.EntityA) && Game.Manager.Exists(joint.EntityB));
@@ -365,7 +365,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G17_SystemsACallerCreatesRun()
+    public void SystemsACallerCreatesRun()
     {
         var player = Assert.Single(Game.With<Player>());
         Game.GetSystem<AttachCamera>().Update();

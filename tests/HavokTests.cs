@@ -27,7 +27,7 @@ public unsafe class HavokTests
     }
 
     [Fact]
-    public void H1_ErrorTypesAndIdsSwitchOffAndOnSeparately()
+    public void ErrorTypesAndIdsSwitchOffAndOnSeparately()
     {
         Assert.True(Error.IsTypeEnabled(5) && Error.IsEnabled(5));
         Error.SetTypeIsEnabled(5, false);
@@ -42,7 +42,7 @@ public unsafe class HavokTests
     }
 
     [Fact]
-    public void H2_ClockTicksAtItsRate()
+    public void ClockTicksAtItsRate()
     {
         ulong start = Clock.GetTickCount();
         var watch = Stopwatch.StartNew();
@@ -52,7 +52,7 @@ public unsafe class HavokTests
     }
 
     [Fact]
-    public void H4_RegistryMarksOnePointersObjectsOrAllDisposed()
+    public void RegistryMarksOnePointersObjectsOrAllDisposed()
     {
         var a = new NativeVdbReadOnlyObject(1, Record(0x1000, "hkpRigidBody"), ObjectFlags.None);
         var b = new NativeVdbReadOnlyObject(2, Record(0x1000, "hkpRigidBody"), ObjectFlags.None);
@@ -87,7 +87,7 @@ public unsafe class HavokTests
     }
 
     [Fact]
-    public void H5_WrappersForwardToTheWrappedObject()
+    public void WrappersForwardToTheWrappedObject()
     {
         var tweakable = new Tweakable();
         var live = new NativeVdbLiveObject(tweakable);
@@ -110,7 +110,7 @@ public unsafe class HavokTests
     }
 
     [Fact]
-    public void H7_InstallingCreatesTheWidgetOnceAndUpdatesTheBackend()
+    public void InstallingCreatesTheWidgetOnceAndUpdatesTheBackend()
     {
         var manager = New<hkgVdbWidgetManager>();
         var probe = new Probe(manager);
@@ -137,7 +137,7 @@ public unsafe class HavokTests
     }
 
     [Fact]
-    public void H8_WorkEstimateHoldsAReferenceOnItsReporter()
+    public void WorkEstimateHoldsAReferenceOnItsReporter()
     {
         var reporter = New<hkVdbProgressReporter>();
         reporter->m_base.m_referenceCount = 1;
@@ -163,7 +163,7 @@ public unsafe class HavokTests
     }
 
     [Fact]
-    public void H9_NativeResourcesAreReleasedOrCopied()
+    public void NativeResourcesAreReleasedOrCopied()
     {
         var entry = New<hkMemorySystem.MemoryStatistics.Entry>();
         entry->m_name = (sbyte*)Marshal.StringToHGlobalAnsi("heap");
