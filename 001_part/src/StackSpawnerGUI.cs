@@ -112,7 +112,7 @@ public class StackSpawnerGUI : WindowGUI
             // then reset to the default of 50.
             sliderNumberWidth = 80;
             Slider("Power", ref DynamiteSpawner.power, 100, 100000, 0.2f);
-            sliderNumberWidth = 50;
+            sliderNumberWidth = SLIDER_NUM_W;
 
             // The button shows the current fuse mode. Clicking it switches to the other mode.
             if (DynamiteSpawner.fuseMode == 0)
