@@ -20,24 +20,24 @@ public class ExplosionSystem : JobComponentSystem
     struct ExplosionSystemJob : IJobForEach<PhysicsVelocity, Translation>
     {
         [ReadOnly, DeallocateOnJobCompletion]
-        public NativeArray<Explosion> dynamites;
+        public NativeArray<Explosion> explosions;
         public float currentTime;
         public float speedOfSound;
 
         public void Execute(ref PhysicsVelocity velocity, [ReadOnly] ref Translation translation)
         {
-            for (int i = 0; i < dynamites.Length; i++)
+            for (int i = 0; i < explosions.Length; i++)
             {
-                float3 diff = translation.Value - dynamites[i].explosionPoint;
+                float3 diff = translation.Value - explosions[i].explosionPoint;
                 float3 forceDir = math.normalize(diff);
 
-                float distFromExpCenter = (currentTime - dynamites[i].timeExploded) * speedOfSound;
+                float distFromExpCenter = (currentTime - explosions[i].timeExploded) * speedOfSound;
                 float shockwaveWidth = distFromExpCenter * 0.3f;
 
                 float shockwaveDist = distFromExpCenter * distFromExpCenter;
                 float lsq = math.lengthsq(diff);
                 float sqrDistance = lsq / shockwaveDist;
-                float speedFactor = dynamites[i].power * sqrDistance / shockwaveDist;
+                float speedFactor = explosions[i].power * sqrDistance / shockwaveDist;
 
                 if (lsq < shockwaveDist && lsq > shockwaveWidth * shockwaveWidth)
                     velocity.Linear += forceDir * speedFactor;
@@ -57,10 +57,10 @@ public class ExplosionSystem : JobComponentSystem
         if (query.CalculateEntityCount() <= 0)
             return inputDeps;
 
-        NativeArray<Explosion> dynamites = query.ToComponentDataArray<Explosion>(Allocator.TempJob);
+        NativeArray<Explosion> explosions = query.ToComponentDataArray<Explosion>(Allocator.TempJob);
         JobHandle jobHandle = new ExplosionSystemJob
         {
-            dynamites = dynamites,
+            explosions = explosions,
             currentTime = UnityEngine.Time.time,
             speedOfSound = Globals.speedOfSound
         }.Schedule(this, inputDeps);
@@ -77,9 +77,9 @@ public class ExplosionKillerSystem : JobComponentSystem
         public EntityCommandBuffer.Concurrent ecb;
         public float currentTime;
 
-        public void Execute(Entity entity, int index, ref Explosion dyn)
+        public void Execute(Entity entity, int index, ref Explosion explosion)
         {
-            if (currentTime - dyn.timeExploded > 10)
+            if (currentTime - explosion.timeExploded > 10)
             {
                 ecb.DestroyEntity(index, entity);
             }
@@ -179,14 +179,14 @@ public class ExplodeDynamiteSystem : JobComponentSystem
 
             ecb.DestroyEntity(index, entity);
 
-            Entity newDynamite = ecb.CreateEntity(index, explosionArch);
+            Entity newExplosion = ecb.CreateEntity(index, explosionArch);
             Explosion ex = new Explosion()
             {
                 explosionPoint = translation.Value,
                 power = -dyn.power,
                 timeExploded = currentTime
             };
-            ecb.SetComponent(index, newDynamite, ex);
+            ecb.SetComponent(index, newExplosion, ex);
         }
     }
 
