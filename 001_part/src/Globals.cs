@@ -14,7 +14,7 @@ public class Globals : MonoBehaviour
     public static float gravity;
     public static bool realTimeStep;
 
-    static System.Type[] componentsToDisable = new System.Type[]
+    static System.Type[] systemTypesToDisable = new System.Type[]
     {
         typeof(StepPhysicsWorld), typeof(LaminarWindSystem), typeof(TurbulentWindSystem), typeof(RunFuseSystem)
     };
@@ -29,10 +29,10 @@ public class Globals : MonoBehaviour
     {
         if (systemsToDisable == null)
         {
-            systemsToDisable = new ComponentSystemBase[componentsToDisable.Length];
+            systemsToDisable = new ComponentSystemBase[systemTypesToDisable.Length];
             for (int i = 0; i < systemsToDisable.Length; i++)
             {
-                systemsToDisable[i] = World.DefaultGameObjectInjectionWorld.GetExistingSystem(componentsToDisable[i]);
+                systemsToDisable[i] = World.DefaultGameObjectInjectionWorld.GetExistingSystem(systemTypesToDisable[i]);
             }
         }
 
